@@ -411,7 +411,7 @@ namespace DORLANIA.GDI
         #region   开发包没有的  图片旋转角度
 
         /// <summary>
-        /// 图片旋转角度(在我的电脑上测试有误，具体不详)
+        /// 图片旋转角度
         /// </summary>
         /// <param name="image">源图片</param>
         /// <param name="angle">旋转的角度</param>
@@ -427,6 +427,8 @@ namespace DORLANIA.GDI
             double pi = radian;
             while (pi < 0)
                 pi += (2 * Math.PI);
+            while (pi >= 2 * Math.PI)
+                pi -= (2 * Math.PI);
 
             double qw, qh, qw2, qh2;
             int width, height;
@@ -438,8 +440,8 @@ namespace DORLANIA.GDI
 
                 qw2 = Math.Abs(Math.Cos(pi)) * srcHeight;
                 qh2 = Math.Abs(Math.Sin(pi)) * srcHeight;
-                width = (int)Math.Ceiling(qw + qh2);
-                height = (int)Math.Ceiling(qw2 + qh);
+                width = (int)Math.Ceiling(Math.Round(qw + qh2, 10));
+                height = (int)Math.Ceiling(Math.Round(qw2 + qh, 10));
             }
             else
             {
@@ -448,8 +450,8 @@ namespace DORLANIA.GDI
 
                 qw2 = Math.Abs(Math.Sin(pi)) * srcWidth;
                 qh2 = Math.Abs(Math.Cos(pi)) * srcWidth;
-                width = (int)Math.Ceiling(qw + qh2);
-                height = (int)Math.Ceiling(qw2 + qh);
+                width = (int)Math.Ceiling(Math.Round(qw + qh2, 10));
+                height = (int)Math.Ceiling(Math.Round(qw2 + qh, 10));
             }
 
             Bitmap bitmap = new Bitmap(width, height);
