@@ -12,7 +12,7 @@ namespace DORLANIA.Tests
 {
     public class GdiTests
     {
-        static string NewPath(string extension)
+        internal static string NewPath(string extension)
         {
             return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
         }

@@ -14,15 +14,10 @@ namespace DORLANIA.Tests
             public string Name { get; set; }
         }
 
-        static string NewPath()
-        {
-            return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        }
-
         [Fact]
         public void BinaryFileReadsBackAndRefusesBadInput()
         {
-            string path = NewPath();
+            string path = GdiTests.NewPath("");
             Assert.True(SerializedFile.SaveFile(path, new Record { Number = 3, Name = "three" }));
             Record back = (Record)SerializedFile.OpenFile(path);
             Assert.Equal(3, back.Number);
@@ -30,7 +25,7 @@ namespace DORLANIA.Tests
 
             Assert.False(SerializedFile.SaveFile("", back));
             Assert.False(SerializedFile.SaveFile(path, null));
-            Assert.Null(SerializedFile.OpenFile(NewPath()));
+            Assert.Null(SerializedFile.OpenFile(GdiTests.NewPath("")));
 
             File.WriteAllText(path, "not a serialized object");
             using (DialogAnswers dialogs = new DialogAnswers(""))
@@ -43,14 +38,14 @@ namespace DORLANIA.Tests
         [Fact]
         public void XmlFileReadsBackAndReturnsFalseOnFailure()
         {
-            string path = NewPath();
+            string path = GdiTests.NewPath("");
             Assert.True(SerializedFile.SaveXml(path, new Record { Number = 4, Name = "four" }));
             Record back = (Record)SerializedFile.OpenXml(path, typeof(Record));
             Assert.Equal(4, back.Number);
             Assert.Equal("four", back.Name);
 
-            Assert.False(SerializedFile.SaveXml(Path.Combine(NewPath(), "x.xml"), back));
-            Assert.Equal(false, SerializedFile.OpenXml(NewPath(), typeof(Record)));
+            Assert.False(SerializedFile.SaveXml(Path.Combine(GdiTests.NewPath(""), "x.xml"), back));
+            Assert.Equal(false, SerializedFile.OpenXml(GdiTests.NewPath(""), typeof(Record)));
             File.WriteAllText(path, "not xml");
             Assert.Equal(false, SerializedFile.OpenXml(path, typeof(Record)));
         }
