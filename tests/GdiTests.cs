@@ -169,6 +169,9 @@ namespace DORLANIA.Tests
 
             Assert.True(Common.SaveImageToXML(new Bitmap(png), xml));
             Assert.Equal(new Size(5, 4), new Bitmap(new MemoryStream(BinHexOf(xml, "image"))).Size);
+            // The file dialogs of the other tests open in this folder, and Mono's thumbnail thread for an
+            // image there can deadlock with the dialog's closing.
+            File.Delete(@"c:\temp.bmp");
 
             Assert.False(Common.SaveImageToXML(NewPath(".png"), NewPath(".xml")));
             Assert.False(Common.SaveImageToXML(png, false));
