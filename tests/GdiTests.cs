@@ -169,9 +169,12 @@ namespace DORLANIA.Tests
 
             Assert.True(Common.SaveImageToXML(new Bitmap(png), xml));
             Assert.Equal(new Size(5, 4), new Bitmap(new MemoryStream(BinHexOf(xml, "image"))).Size);
-            // The file dialogs of the other tests open in this folder, and Mono's thumbnail thread for an
-            // image there can deadlock with the dialog's closing.
-            File.Delete(@"c:\temp.bmp");
+            // No temporary image is left in the working folder, where the other tests' file dialogs open.
+            Assert.False(File.Exists(@"c:\temp.bmp"));
+            using (new FileStream(png, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.True(Common.SaveImageToXML(png, xml));
+            }
 
             Assert.False(Common.SaveImageToXML(NewPath(".png"), NewPath(".xml")));
             Assert.False(Common.SaveImageToXML(png, false));

@@ -45,6 +45,9 @@ namespace DORLANIA.Tests
             Assert.Same(source, result);
             Assert.Equal(7, source.Count);
             Assert.Equal("seven", source.Label);
+
+            Assert.Same(source, CommonReflect.CopyFrom(new Tab(), source));
+            Assert.Equal(7, source.Count);
         }
 
         [Fact]

@@ -304,7 +304,7 @@ namespace DORLANIA.GDI
                         tw.WriteAttributeString("FileName", imageName);
                         int length = (int)fi.Length;
                         byte[] buff = new byte[length];
-                        FileStream fs = new FileStream(imageName, FileMode.Open);
+                        FileStream fs = new FileStream(imageName, FileMode.Open, FileAccess.Read);
                         BinaryReader br = new BinaryReader(fs);
                         buff = br.ReadBytes((int)length);
                         br.Close();
@@ -342,7 +342,7 @@ namespace DORLANIA.GDI
                 tw.WriteAttributeString("FileName", srcImageName);
                 int length = (int)fi.Length;
                 byte[] buff = new byte[length];
-                FileStream fs = new FileStream(srcImageName, FileMode.Open);
+                FileStream fs = new FileStream(srcImageName, FileMode.Open, FileAccess.Read);
                 BinaryReader br = new BinaryReader(fs);
                 buff = br.ReadBytes((int)length);
                 br.Close();
@@ -381,7 +381,7 @@ namespace DORLANIA.GDI
                 tw.WriteAttributeString("FileName", "image");
 
 
-                string srcImageName = @"c:\temp.bmp";
+                string srcImageName = Path.GetTempFileName();
                 image.Save(srcImageName);
 
                 FileInfo fi = new FileInfo(srcImageName);
@@ -392,6 +392,7 @@ namespace DORLANIA.GDI
                 BinaryReader br = new BinaryReader(fs);
                 buff = br.ReadBytes((int)length);
                 br.Close();
+                File.Delete(srcImageName);
 
                 tw.WriteBinHex(buff, 0, length);
                 tw.WriteEndElement();

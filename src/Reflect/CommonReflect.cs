@@ -26,7 +26,7 @@ namespace DORLANIA.Reflect
 
             PropertyInfo[] temp = typeSource.GetProperties();
             PropertyInfo[] info = type.GetProperties();
-            for (int count = 0; count < temp.Length; count++) 
+            for (int count = 0; count < temp.Length && count < info.Length; count++) 
             {
                 temp[count].SetValue(source, info[count].GetValue(target, null), null);
             }
