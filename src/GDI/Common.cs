@@ -140,7 +140,7 @@ namespace DORLANIA.GDI
                 {
                     ofd.CheckFileExists = true;
                     ofd.Title = "Please select your image file";
-                    ofd.Filter = "jpg(*.jpg)|*.jpg|bitmap(*.bmp)|*.bmp|tiff(*.tif)|*.tiff|png(*.png)|*.png|gif(*.gif)|*.gif|ico(*.ico)|*.ico|All Files(*.*)|*.*";
+                    ofd.Filter = "jpg(*.jpg)|*.jpg|bitmap(*.bmp)|*.bmp|tiff(*.tif)|*.tif;*.tiff|png(*.png)|*.png|gif(*.gif)|*.gif|ico(*.ico)|*.ico|All Files(*.*)|*.*";
                     ofd.InitialDirectory = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
                     if (ofd.ShowDialog() == DialogResult.OK)
                     {
@@ -314,10 +314,15 @@ namespace DORLANIA.GDI
                         tw.Close();
                         MessageBox.Show("Save OK");
                     }
+                    else
+                    {
+                        return false;
+                    }
                 }
                 catch (Exception e)
                 {
                     Debug.WriteLine(e.Message);
+                    if (tw != null) tw.Close();
                     return false;
                 }
             }
@@ -354,6 +359,7 @@ namespace DORLANIA.GDI
             catch (Exception e)
             {
                 Debug.WriteLine(e.Message);
+                if (tw != null) tw.Close();
                 return false;
             }
 
@@ -402,6 +408,7 @@ namespace DORLANIA.GDI
             catch (Exception e)
             {
                 Debug.WriteLine(e.Message);
+                if (tw != null) tw.Close();
                 return false;
             }
 

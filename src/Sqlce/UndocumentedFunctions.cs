@@ -15,7 +15,7 @@ namespace DORLANIA.Sqlce
         public static string GetCeVersion(string strFileName)
         {
             string str = "Unknown";
-            FileStream fs = new FileStream(strFileName, FileMode.Open);
+            FileStream fs = new FileStream(strFileName, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
             fs.Seek(16, SeekOrigin.Begin);
 
