@@ -164,17 +164,16 @@ namespace DORLANIA.Tests
         {
             string png = NewPng();
             string xml = NewPath(".xml");
-            Assert.True(Common.SaveImageToXML(png, xml));
+            using (new FileStream(png, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.True(Common.SaveImageToXML(png, xml));
+            }
             Assert.Equal(File.ReadAllBytes(png), BinHexOf(xml, png));
 
             Assert.True(Common.SaveImageToXML(new Bitmap(png), xml));
             Assert.Equal(new Size(5, 4), new Bitmap(new MemoryStream(BinHexOf(xml, "image"))).Size);
             // No temporary image is left in the working folder, where the other tests' file dialogs open.
             Assert.False(File.Exists(@"c:\temp.bmp"));
-            using (new FileStream(png, FileMode.Open, FileAccess.Read, FileShare.Read))
-            {
-                Assert.True(Common.SaveImageToXML(png, xml));
-            }
 
             Assert.False(Common.SaveImageToXML(NewPath(".png"), NewPath(".xml")));
             Assert.False(Common.SaveImageToXML(png, false));
