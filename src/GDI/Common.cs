@@ -95,19 +95,19 @@ namespace DORLANIA.GDI
         /// <summary> 根据padding像素，和dpi参数 </summary>
         public static float PixelToInch(float pixel, float dpi)
         {
-            return (float)pixel / dpi;
+            return pixel / dpi;
         }
 
         /// <summary> 1英寸=25.4毫米 </summary>
         public static float PixelToMetirc(float pixel, float dpi)
         {
-            return (int)((float)pixel * 25.4f / (float)dpi);
+            return (int)(pixel * 25.4f / dpi);
         }
 
         /// <summary> 1英寸=25.4毫米 </summary>
         public static float MetircToPixel(float metric, float dpi)
         {
-            return (float)((float)dpi * (float)metric / 25.4f);
+            return dpi * metric / 25.4f;
         }
 
         public static void ClearBitmapPixel(Bitmap bitmap)
@@ -123,7 +123,7 @@ namespace DORLANIA.GDI
             Marshal.Copy(ptr, rgbVal, 0, bytes);
             for (int i = 0; i < rgbVal.Length; i++)
             {
-                rgbVal[i] = (byte)(0);
+                rgbVal[i] = 0;
             }
             Marshal.Copy(rgbVal, 0, ptr, bytes);
             bitmap.UnlockBits(bmData);
@@ -306,7 +306,7 @@ namespace DORLANIA.GDI
                         byte[] buff = new byte[length];
                         FileStream fs = new FileStream(imageName, FileMode.Open, FileAccess.Read);
                         BinaryReader br = new BinaryReader(fs);
-                        buff = br.ReadBytes((int)length);
+                        buff = br.ReadBytes(length);
                         br.Close();
                         tw.WriteBinHex(buff, 0, length);
                         tw.WriteEndElement();
@@ -349,7 +349,7 @@ namespace DORLANIA.GDI
                 byte[] buff = new byte[length];
                 FileStream fs = new FileStream(srcImageName, FileMode.Open, FileAccess.Read);
                 BinaryReader br = new BinaryReader(fs);
-                buff = br.ReadBytes((int)length);
+                buff = br.ReadBytes(length);
                 br.Close();
                 tw.WriteBinHex(buff, 0, length);
                 tw.WriteEndElement();
@@ -396,7 +396,7 @@ namespace DORLANIA.GDI
                 int length = (int)fi.Length;
                 byte[] buff = new byte[length];
                 BinaryReader br = new BinaryReader(fs);
-                buff = br.ReadBytes((int)length);
+                buff = br.ReadBytes(length);
                 br.Close();
                 File.Delete(srcImageName);
 
@@ -428,8 +428,8 @@ namespace DORLANIA.GDI
         {
             if (image == null) throw new ArgumentNullException("image");
 
-            double srcWidth = (double)image.Width;
-            double srcHeight = (double)image.Height;
+            double srcWidth = image.Width;
+            double srcHeight = image.Height;
 
             double radian = angle * Math.PI / 180.0;
             double pi = radian;
