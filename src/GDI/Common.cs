@@ -239,11 +239,9 @@ namespace DORLANIA.GDI
             else
             {
                 ImageConverter converter = new ImageConverter();
-                byte[] imageData1 = new byte[1];
-                imageData1 = (byte[])converter.ConvertTo(bmp1, imageData1.GetType());
+                byte[] imageData1 = (byte[])converter.ConvertTo(bmp1, typeof(byte[]));
 
-                byte[] imageData2 = new byte[1];
-                imageData2 = (byte[])converter.ConvertTo(bmp2, imageData2.GetType());
+                byte[] imageData2 = (byte[])converter.ConvertTo(bmp2, typeof(byte[]));
 
                 SHA256Managed sha = new SHA256Managed();
 
@@ -303,10 +301,9 @@ namespace DORLANIA.GDI
                         tw.WriteStartElement("jpeg");
                         tw.WriteAttributeString("FileName", imageName);
                         int length = (int)fi.Length;
-                        byte[] buff = new byte[length];
                         FileStream fs = new FileStream(imageName, FileMode.Open, FileAccess.Read);
                         BinaryReader br = new BinaryReader(fs);
-                        buff = br.ReadBytes(length);
+                        byte[] buff = br.ReadBytes(length);
                         br.Close();
                         tw.WriteBinHex(buff, 0, length);
                         tw.WriteEndElement();
@@ -346,10 +343,9 @@ namespace DORLANIA.GDI
                 tw.WriteStartElement("jpeg");
                 tw.WriteAttributeString("FileName", srcImageName);
                 int length = (int)fi.Length;
-                byte[] buff = new byte[length];
                 FileStream fs = new FileStream(srcImageName, FileMode.Open, FileAccess.Read);
                 BinaryReader br = new BinaryReader(fs);
-                buff = br.ReadBytes(length);
+                byte[] buff = br.ReadBytes(length);
                 br.Close();
                 tw.WriteBinHex(buff, 0, length);
                 tw.WriteEndElement();
@@ -394,9 +390,8 @@ namespace DORLANIA.GDI
 
                 FileStream fs = new FileStream(srcImageName, FileMode.Open);
                 int length = (int)fi.Length;
-                byte[] buff = new byte[length];
                 BinaryReader br = new BinaryReader(fs);
-                buff = br.ReadBytes(length);
+                byte[] buff = br.ReadBytes(length);
                 br.Close();
                 File.Delete(srcImageName);
 
@@ -432,32 +427,31 @@ namespace DORLANIA.GDI
             double srcHeight = image.Height;
 
             double radian = angle * Math.PI / 180.0;
-            double pi = radian;
-            while (pi < 0)
-                pi += (2 * Math.PI);
-            while (pi >= 2 * Math.PI)
-                pi -= (2 * Math.PI);
+            while (radian < 0)
+                radian += (2 * Math.PI);
+            while (radian >= 2 * Math.PI)
+                radian -= (2 * Math.PI);
 
             double qw, qh, qw2, qh2;
             int width, height;
 
-            if ((pi >= 0 && pi < Math.PI / 2) || (pi >= Math.PI && pi < Math.PI * 3 / 2))
+            if ((radian >= 0 && radian < Math.PI / 2) || (radian >= Math.PI && radian < Math.PI * 3 / 2))
             {
-                qw = Math.Abs(Math.Cos(pi)) * srcWidth;
-                qh = Math.Abs(Math.Sin(pi)) * srcWidth;
+                qw = Math.Abs(Math.Cos(radian)) * srcWidth;
+                qh = Math.Abs(Math.Sin(radian)) * srcWidth;
 
-                qw2 = Math.Abs(Math.Cos(pi)) * srcHeight;
-                qh2 = Math.Abs(Math.Sin(pi)) * srcHeight;
+                qw2 = Math.Abs(Math.Cos(radian)) * srcHeight;
+                qh2 = Math.Abs(Math.Sin(radian)) * srcHeight;
                 width = (int)Math.Ceiling(Math.Round(qw + qh2, 10));
                 height = (int)Math.Ceiling(Math.Round(qw2 + qh, 10));
             }
             else
             {
-                qw = Math.Abs(Math.Sin(pi)) * srcHeight;
-                qh = Math.Abs(Math.Cos(pi)) * srcHeight;
+                qw = Math.Abs(Math.Sin(radian)) * srcHeight;
+                qh = Math.Abs(Math.Cos(radian)) * srcHeight;
 
-                qw2 = Math.Abs(Math.Sin(pi)) * srcWidth;
-                qh2 = Math.Abs(Math.Cos(pi)) * srcWidth;
+                qw2 = Math.Abs(Math.Sin(radian)) * srcWidth;
+                qh2 = Math.Abs(Math.Cos(radian)) * srcWidth;
                 width = (int)Math.Ceiling(Math.Round(qw + qh2, 10));
                 height = (int)Math.Ceiling(Math.Round(qw2 + qh, 10));
             }
@@ -467,7 +461,7 @@ namespace DORLANIA.GDI
             using (Graphics graphic = Graphics.FromImage(bitmap))
             {
                 Point[] points;
-                if (pi >= 0 && pi < Math.PI / 2)
+                if (radian >= 0 && radian < Math.PI / 2)
                 {
                     points = new Point[]{
                         new Point((int)qh2,0),
@@ -475,7 +469,7 @@ namespace DORLANIA.GDI
                         new Point(0,(int)qw2)
                     };
                 }
-                else if (pi >= Math.PI / 2 && pi < Math.PI)
+                else if (radian >= Math.PI / 2 && radian < Math.PI)
                 {
                     points = new Point[]{
                         new Point(width,(int)qh), 
@@ -483,7 +477,7 @@ namespace DORLANIA.GDI
                         new Point((int)qh2,0)
                     };
                 }
-                else if (pi >= Math.PI && pi < Math.PI * 3 / 2)
+                else if (radian >= Math.PI && radian < Math.PI * 3 / 2)
                 {
                     points = new Point[]{
                         new Point((int)qw,height),

@@ -43,11 +43,11 @@ namespace DORLANIA.Serialize
                 }
                 catch (SerializationException ex)
                 {
-                    MessageBox.Show(ex.Message); ;
+                    MessageBox.Show(ex.Message);
                 }
                 catch (FieldAccessException ex)
                 {
-                    MessageBox.Show(ex.Message); ;
+                    MessageBox.Show(ex.Message);
                 }
                 catch (Exception ex)
                 {
