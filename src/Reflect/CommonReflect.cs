@@ -24,11 +24,11 @@ namespace DORLANIA.Reflect
             Type type = target.GetType();
             Type typeSource = source.GetType();
 
-            PropertyInfo[] temp = typeSource.GetProperties();
-            PropertyInfo[] info = type.GetProperties();
-            for (int count = 0; count < temp.Length && count < info.Length; count++) 
+            PropertyInfo[] sourceProperties = typeSource.GetProperties();
+            PropertyInfo[] targetProperties = type.GetProperties();
+            for (int count = 0; count < sourceProperties.Length && count < targetProperties.Length; count++) 
             {
-                temp[count].SetValue(source, info[count].GetValue(target, null), null);
+                sourceProperties[count].SetValue(source, targetProperties[count].GetValue(target, null), null);
             }
             return source;
         }

@@ -126,13 +126,13 @@ namespace DORLANIA.Serialize
         /// <returns>返回反序列化后的对象，失败时返回false</returns>    
         public static object OpenXml(string fileFullPath, Type targetObjectType)
         {
-            object check = null;
+            object returnValue = null;
             try
             {
                 XmlSerializer xmlSeri = new XmlSerializer(targetObjectType);
                 using (StreamReader sr = new StreamReader(fileFullPath))
                 {
-                    check = xmlSeri.Deserialize(sr);
+                    returnValue = xmlSeri.Deserialize(sr);
                 }
 
             }
@@ -140,7 +140,7 @@ namespace DORLANIA.Serialize
             {
                 return false;
             }
-            return check;
+            return returnValue;
 
         }  
     }
